@@ -54,6 +54,9 @@ namespace ThinkGeo.MapSuite.DesktopEdition
 
     public class WinformsMap : Control
     {
+        // At scale one a metre of the map is a metre of screen, at 96 pixels an inch; the program's
+        // map unit is Meter.
+        private const double PixelsPerMapUnitAtScaleOne = 96 / 0.0254;
         private RectangleShape extent;
         private double scale;
 
@@ -85,7 +88,6 @@ namespace ThinkGeo.MapSuite.DesktopEdition
             set { extent = value; }
         }
 
-        // Scale at 96 dpi: one pixel is 1/96 inch on screen.
         public double CurrentScale
         {
             get { return extent == null ? scale : CurrentExtent.Width / Width * PixelsPerMapUnitAtScaleOne; }
@@ -95,11 +97,6 @@ namespace ThinkGeo.MapSuite.DesktopEdition
                 if (extent != null)
                     extent = Around(extent.GetCenterPoint(), value / PixelsPerMapUnitAtScaleOne);
             }
-        }
-
-        private double PixelsPerMapUnitAtScaleOne
-        {
-            get { return 96 / 0.0254 * (MapUnit == GeographyUnit.Meter ? 1 : 111319.49); }
         }
 
         private RectangleShape Around(PointShape center, double unitsPerPixel)
