@@ -62,7 +62,6 @@ namespace BingServer2012
             this.LoadBingMapsLayer();
             // LoadBingMapsLayer must run first because it sets mobjMapUnits and mFullExtent, which
             // are applied to the map below.
-            ThinkGeo.MapSuite.DesktopEdition.WinformsMap mapLink = this.mapLink;
             mapLink.MapUnit = mobjMapUnits;
             mapLink.Cursor = global::System.Windows.Forms.Cursors.Hand;
             // The Bing layer was added to this overlay before the overlay is attached to the map.
