@@ -134,7 +134,7 @@ namespace BingServer2012
         private void ZoomIN(float sngPercent, ThinkGeo.MapSuite.Core.PointShape objPoint = null)
         {
             if (!global::Microsoft.VisualBasic.Information.IsNothing(objPoint))
-                this.mapLink.ZoomIntoCenter(checked((int)global::System.Math.Round((double)sngPercent)), objPoint);
+                this.mapLink.ZoomIntoCenter(checked((int)global::System.Math.Round(sngPercent)), objPoint);
             else
                 this.mapLink.ZoomToScale(this.mapLink.CurrentScale / (1.0d + (sngPercent * 0.01d)));
 
@@ -144,7 +144,7 @@ namespace BingServer2012
         private void ZoomOUT(float sngPercent, ThinkGeo.MapSuite.Core.PointShape objPoint = null)
         {
             if (!global::Microsoft.VisualBasic.Information.IsNothing(objPoint))
-                this.mapLink.ZoomOutToCenter(checked((int)global::System.Math.Round((double)sngPercent)), objPoint);
+                this.mapLink.ZoomOutToCenter(checked((int)global::System.Math.Round(sngPercent)), objPoint);
             else
                 this.mapLink.ZoomToScale(this.mapLink.CurrentScale * (1.0d + (sngPercent * 0.01d)));
 
